@@ -9,5 +9,5 @@ namespace Card_Games
     /// Values in ascending rank order, Two lowest and Ace highest before Joker, so comparing the
     /// enum values compares ranks.
     /// </summary>
-    public enum EValue { Two, Three, Four, Five, Six, Seven, Eight, Nine, Ten, Jack, Queen, King, Ace, Joker }
+    public enum EValue { Two, Three, Four, Five, Six, Seven, Eight, Nine, Ten, Jack, Queen, King, Ace, Joker, Zero = Two }
 }

@@ -411,7 +411,7 @@ namespace Card_Games.Poker
 
         private void EnableTurn()
         {
-            PlayerInfos[CurrentTurn].PlayTurnSound();
+            PlayerInfos[Order[CurrentTurn]].PlayTurnSound();
 
             _inputCanvas.SetTurn(true);
             _inputCanvas.SetBidLimits(_currentBid, (PokerPlayer) Players[Order[CurrentTurn]]);
