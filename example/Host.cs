@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using _3D_Games;
 using Card_Games;
 using TMPro;
 using UnityEngine;
@@ -67,6 +66,8 @@ namespace Example
 
         private string Act(Machine machine, string action, string[] args)
         {
+            if (machine.Quit)
+                return "the game is closed";
             switch (action)
             {
                 case "click":
@@ -173,11 +174,11 @@ namespace Example
             }
         }
 
-        // The ground of the Secret scene: the body touches it at or below height 1.
+        // The ground of the Secret scene: the body touches it at or below height 1 unless it moves up.
         private void Collide(Machine machine)
         {
-            var body = machine.FindAll<Movements>().FirstOrDefault();
-            if (body != null && body.transform.position.y <= 1)
+            var body = machine.FindAll<Rigidbody>().FirstOrDefault();
+            if (body != null && body.position.y <= 1 && body.velocity.y <= 0)
             {
                 _grounded.Add(machine);
                 machine.Run(() => body.gameObject.SendMessage("OnCollisionStay", new Collision(Vector3.up)));
@@ -191,8 +192,20 @@ namespace Example
             foreach (var (player, machine) in _players)
             {
                 var now = new Dictionary<object, string>();
-                foreach (var text in machine.FindAll<TMP_Text>().Where(t => t.enabled && t.text != ""))
-                    now[text] = Clean(text.name) + ": " + Shown(text);
+                foreach (var c in machine.FindAll<Component>())
+                {
+                    var shown = c switch
+                    {
+                        TMP_Text t when t.enabled => Shown(t),
+                        TMP_InputField f => f.text,
+                        TMP_Dropdown d when d.options.Count > 0 => d.options[d.value].text,
+                        Toggle t => t.isOn ? "on" : "off",
+                        _ => ""
+                    };
+                    if (shown != "")
+                        now[c] = Clean(c.name) + ": " + shown;
+                }
+
                 now["cards"] = "cards: " + string.Join(", ", machine.FindAll<Card>()
                     .Select(c => c.GetComponent<SpriteRenderer>().sprite?.name).Where(Face));
                 now["hand"] = "hand: " + string.Join(", ", machine.FindAll<Button>()
@@ -214,7 +227,7 @@ namespace Example
 
         private static string Shown(TMP_Text text)
         {
-            var shown = text.richText ? Regex.Replace(text.text, "<noparse>(.*?)</noparse>|<[^>]*>", "$1") : text.text;
+            var shown = text.richText ? Regex.Replace(text.text, "<noparse>(.*?)</noparse>|</?(?:b|i|u|s|size|color)(?:=[^>]*)?>", "$1") : text.text;
             return shown.Replace('\n', ' ');
         }
 

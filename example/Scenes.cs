@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using _3D_Games;
@@ -23,7 +21,7 @@ namespace Example
     // The four scenes of the build, made in code as the editor's scene files would make them.
     public static class Scenes
     {
-        public static readonly string[] Themes = { "Classic", "Modern" };
+        private static readonly string[] Themes = { "Classic", "Modern" };
         private static readonly string[] Fps = { "30 FPS", "60 FPS", "120 FPS", "Unlimited" };
         private static readonly string[] Controls =
             { "Action", "Jump", "Forward", "Backward", "Left", "Right", "Down", "Menu", "FreeCam" };
@@ -64,7 +62,7 @@ namespace Example
             Custom(roomName, createButton);
             var max = Sld("Max Players", creation, 1, 8, create.UpdateMaxPlayers);
             Set(create, ("_roomName", roomName), ("_isPrivate", Tog("Private", creation, null)),
-                ("_createRoomButton", createButton), ("_maxPlayers", max), ("_nbPlayersText", Text("Max Players", max)),
+                ("_createRoomButton", createButton), ("_maxPlayers", max), ("_nbPlayersText", Text("Max Players", max, "8")),
                 ("_privateRoomName", Field("Private Room Name", creation, null)),
                 ("_privateRoomConnect", Btn("Join", creation, create.OnClick_JoinPrivateRoom)));
             var listing = Btn("Room", templates, null, false);
@@ -84,7 +82,7 @@ namespace Example
                 ("_startButton", start), ("_optionsButton", Btn("Room Options", room, menu.OnClick_ToggleOptions)),
                 ("_options", options), ("_isPrivate", Tog("Private", options, menu.OnToggle_UpdatePrivate)),
                 ("_canJoin", Tog("Can Join", options, menu.OnToggle_UpdateCanJoin)), ("_maxPlayers", roomMax),
-                ("_nbPlayersText", Text("Max Players", roomMax)), ("_gameObject", game.gameObject), ("_gameText", game),
+                ("_nbPlayersText", Text("Max Players", roomMax, "8")), ("_gameObject", game.gameObject), ("_gameText", game),
                 ("_gameChoice", Drop("Game", room, new[] { "Poker", "President", "Secret" },
                     menu.OnDropdownValueChanged_SetGame)));
             var player = Btn("Player", templates, null, false);
@@ -296,7 +294,7 @@ namespace Example
                 ("_fps", fps), ("_returnButton", Btn("Return", canvas, options.OnClick_Return, true, false).gameObject),
                 ("_leaveButton", leave), ("_exitButton", quit), ("_firstBackground", background.AddComponent<RawImage>()),
                 ("_secondBackground", canvas.AddComponent<RawImage>()), ("_leaveBackground", confirm),
-                ("_leaveText", Text("Confirm Text", confirm)), ("_darkModeToggle", dark), ("_darkModeText", Label(dark)),
+                ("_leaveText", Text("Confirm Text", confirm)), ("_darkModeToggle", dark), ("_darkModeText", Text("Dark Mode Text", game, "Dark mode")),
                 ("_musicList", Music(root, songs, music, out var volumes)), ("_volumeText", volumes[0]),
                 ("_sfxText", volumes[1]), ("_musicVolumeText", volumes[2]),
                 ("_noSong1", Text("No Songs", none, "No songs found.")),
@@ -326,7 +324,7 @@ namespace Example
             return list;
         }
 
-        public static T Set<T>(T target, params (string Field, object Value)[] fields)
+        private static T Set<T>(T target, params (string Field, object Value)[] fields)
         {
             foreach (var (field, value) in fields)
             {
@@ -385,7 +383,6 @@ namespace Example
             var toggle = go.AddComponent<Toggle>();
             Go("Background", go).AddComponent<Image>();
             Go("Checkmark", go).AddComponent<Image>();
-            Text("Toggle", go, name);
             if (change != null)
                 toggle.onValueChanged.AddListener(_ => change());
             return Style<Toggle, ToggleStyle>(go);
@@ -400,6 +397,7 @@ namespace Example
             slider.wholeNumbers = whole;
             slider.maxValue = max;
             slider.minValue = min;
+            slider.value = max;
             if (change != null)
                 slider.onValueChanged.AddListener(_ => change());
             return Style<Slider, SliderStyle>(go);
