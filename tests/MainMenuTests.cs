@@ -98,6 +98,7 @@ namespace Tests
             Assert.Equal("Waiting for owner to start...", Label("b", "Start"));
             Assert.Equal("a,b,c", Names("c"));
             Assert.Contains("b: cannot click a: not interactable", _p.Do("b click a", "a click Room Options"));
+            // A max players slider that stops at 2 makes three players too many.
             var max = _p.Find<Slider>("a", "Max Players");
             _p.Machine("a").Run(() => max.maxValue = 2);
             _p.Do("a pick Game Secret");
@@ -155,6 +156,7 @@ namespace Tests
         public void StartLoadsTheChosenGameOnEveryMachine()
         {
             _p.Room("President", "a", "b");
+            _p.Do("b click Leave", "a click Leave", "a click Create", "b click table");
             Assert.Contains("not interactable", _p.Do("b click Start", "a click Start"));
             Assert.Equal((2, 2), (_p.Machine("a").Scene, _p.Machine("b").Scene));
         }
@@ -170,7 +172,7 @@ namespace Tests
             _p.Do("a pick FPS Unlimited");
             Assert.Equal((-1, -1), (Pref("a", "fps"), _p.Machine("a").TargetFrameRate));
             _p.Do("a click Music");
-            Assert.True(Shown("a", "No music found"));
+            Assert.True(Shown("a", "No Music"));
             _p.Do("a click Return");
             Assert.True(!Shown("a", "Music Menu") && Shown("a", "Options"));
             _p.Do("a click Reset", "a click Confirm");
@@ -204,7 +206,8 @@ namespace Tests
             File.Delete(Path.Combine(_p.DataPath, "Resources", "Custom Songs", "A.wav"));
             Restart("a");
             source = _p.Machine("a").FindAll<AudioSource>().Single();
-            Assert.Equal(("B", null, "Pause / Disable"), (Playing(), Pref("a", "Current Song"), Label("a", "Pause")));
+            Assert.Equal(("B", null, "Pause / Disable", true),
+                (Playing(), Pref("a", "Current Song"), Label("a", "Pause"), Usable("a", "Play All")));
         }
 
         // A second of silence: an 8-bit mono WAV at 8000 Hz.
@@ -249,10 +252,10 @@ namespace Tests
             {
                 _p.Start("Secret", "a");
                 _p.Do("a key Escape", "a click Game Options", "a click Controls", "a click Forward");
-                Assert.True(Shown("a", "Press a key"));
+                Assert.True(Shown("a", "Key Prompt"));
                 _p.Do("a key UpArrow", "a key K");
                 Assert.Equal(("UpArrow", (int) KeyCode.UpArrow), (_p.Text("a", "Forward Key"), Pref("a", "Forward")));
-                Assert.False(Shown("a", "Press a key"));
+                Assert.False(Shown("a", "Key Prompt"));
                 var body = _p.Find<Transform>("a", "Player");
                 var start = body.position;
                 _p.Do("a key Escape", "a key W 1");
@@ -303,9 +306,9 @@ namespace Tests
         [Fact]
         public void GifShowsFrameAfterFrameAtItsFps()
         {
-            var m = _p.Machine("a");
-            var gif = _p.Find<Gif>("a", "Connecting");
-            m.Run(() => gif.gameObject.SetActive(true));
+            // The connecting background as Connect shows it; the server answers too soon to watch it there.
+            var gif = _p.Machine("a").FindAll<Gif>(true).Single();
+            _p.Machine("a").Run(() => gif.gameObject.SetActive(true));
             var shown = "";
             for (var i = 0; i < 20; i++)
             {

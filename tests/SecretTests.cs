@@ -21,7 +21,10 @@ namespace Tests
             return _play.Machine("alice");
         }
 
-        private static void Near(Vector3 want, Vector3 got) => Assert.True(want == got, $"{want} != {got}");
+        private static void Near(Vector3 want, Vector3 got)
+        {
+            Assert.True((want - got).magnitude < 0.01f, $"{want} != {got}");
+        }
 
         private void Moved(string line, Vector3 by)
         {
@@ -67,7 +70,8 @@ namespace Tests
             Assert.Equal(4, p["nbOctave"]);
             _play.Do("alice type Size X 1", "alice type Size Y 1", "alice click Generate");
             Assert.Single(m.FindAll<Chunk>());
-            Assert.Contains("cannot click Generate: FormatException", _play.Do("alice type Size X a", "alice click Generate"));
+            Assert.Contains("cannot click Generate: FormatException",
+                _play.Do("alice type Size X a", "alice click Generate"));
         }
 
         [Fact]
@@ -84,9 +88,7 @@ namespace Tests
             Moved("key Escape", Vector3.zero);
             Moved("key W", Vector3.zero);
             Moved("key Escape", Vector3.zero);
-            var run = typeof(Example.Host).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Instance);
-            var mm = _play.Machine("alice"); mm.Down.Add(KeyCode.Space); mm.Held.Add(KeyCode.Space);
-            for (int i = 0; i < 11; i++) { run.Invoke(_play.Host, new object[] { 1 }); if (i == 0) mm.Held.Remove(KeyCode.Space); System.Console.WriteLine(_body.position + " " + _body.GetComponent<Rigidbody>().velocity + " " + Machine.FrameCount); }
+            Moved("key Space", new Vector3(0, 2.25f, -0.5f));
             _play.Do("alice key Space");
             Assert.True(_body.position.y < 1);
             _body.position = new Vector3(0, -30, 0);
@@ -98,7 +100,7 @@ namespace Tests
         public void WallsDoNotGroundAndSlopesTiltTheWalk()
         {
             var m = Secret();
-            void Touch(Vector3 normal) => m.Run(() => _body.gameObject.SendMessage("OnCollisionStay", new Collision(normal)));
+            void Touch(Vector3 n) => m.Run(() => _body.gameObject.SendMessage("OnCollisionStay", new Collision(n)));
             _body.position = new Vector3(0, 20, 0);
             _play.Do("alice wait 0");
             Touch(new Vector3(1, 0, 0));

@@ -45,10 +45,11 @@ namespace Main_Menu
                 _gameChoice.gameObject.SetActive(true);
                 // The host's saved game is restored, "Poker" if none; FindIndex returns -1 when no
                 // option matches.
+                int game = _gameChoice.value;
                 _gameChoice.value = _gameChoice.options.FindIndex(x => x.text == PlayerPrefs.GetString("Game", "Poker"));
-                // Index 0 does not raise a value change, so the Game property is pushed here by
-                // hand.
-                if (_gameChoice.value == 0)
+                // An unchanged value does not raise a value change, so the Game property is pushed
+                // here by hand.
+                if (_gameChoice.value == game)
                     OnDropdownValueChanged_SetGame();
             }
             else
