@@ -1,83 +1,176 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Card_Games;
 using Card_Games.Poker;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
+using static Card_Games.Poker.HandCheck.HandCode;
 
 namespace Tests
 {
-    // Stacks the next deal: hands[j] go to the j-th playing seat of Order, then board, then the rest.
-    public static class Deal
-    {
-        private const string Values = "23456789TJQKA", Suits = "hdsc";
-
-        public static int Code(string c) => c[0] == 'X' ? 51 + c[1] - '0' : Suits.IndexOf(c[1]) * 13 + Values.IndexOf(c[0]);
-
-        public static string Name(string c) => c[0] == 'X' ? "Joker" : (EValue) Values.IndexOf(c[0]) + " of " + (ESuit) Suits.IndexOf(c[1]);
-
-        public static void Stack(Action trigger, string[] board, params string[][] hands)
-        {
-            var done = new HashSet<object>();
-            Machine.All[0].Run(trigger);
-            for (var f = 0; f < 60 && done.Count < Machine.All.Count; f++)
-            {
-                Machine.Frame();
-                foreach (var m in Machine.All)
-                {
-                    var h = m.FindAll<BasicCardGen>().FirstOrDefault();
-                    if (h == null || h.Deck.Count != (h.Jokers ? 54 : 52) || done.Contains(h.Deck))
-                        continue;
-                    var want = hands.Select(x => x.Select(Code).ToList()).ToList();
-                    var rest = Enumerable.Range(0, h.Deck.Count).Except(want.SelectMany(x => x)).Except(board.Select(Code)).ToList();
-                    var size = Math.Min(h.HandSize, h.Deck.Count / hands.Length);
-                    foreach (var w in want)
-                        w.AddRange(rest.Take(size - w.Count).ToList().Select(x => { rest.Remove(x); return x; }));
-                    var seq = Enumerable.Range(0, size).SelectMany(k => want.Select(w => w[k])).Concat(board.Select(Code)).Concat(rest);
-                    done.Add(h.Deck = new Stack<int>(seq.Reverse()));
-                }
-            }
-        }
-    }
-
     public class PokerTests
     {
-        private readonly ITestOutputHelper _out;
         private readonly Play _p = new Play();
         private static readonly string[] All = { "a", "b", "c" };
-        public PokerTests(ITestOutputHelper o) { _out = o; }
 
         private PokerHandler H(string player = "a") => _p.Find<PokerHandler>(player, "Poker");
 
-        // The playing seats' names in turn order: the first to act ... the dealer last.
-        private string[] Seats() => H().Order.Where(s => H().Players[s].IsPlaying).Select(s => H().Players[s].Name).ToArray();
+        private PokerPlayer P(string player, string name) => (PokerPlayer) H(player).Players.Find(x => x?.Name == name);
 
-        // What every machine shows in that player's seat.
-        private string Seat(string player, string part)
+        // The seat part that every machine shows for that player (null when hidden).
+        private string Seat(string name, string part)
         {
-            var i = H().Players.FindIndex(x => x != null && x.Name == player);
-            var shown = All.Select(v => _p.Text(v, $"Seat {i + 1} {part}")).Distinct().ToList();
-            Assert.Single(shown);
-            return shown[0];
+            var shown = All.Where(v => H(v) != null).Select(v =>
+            {
+                var text = _p.Find<TMP_Text>(v, $"Seat {H(v).Players.IndexOf(P(v, name)) + 1} {part}");
+                return text.gameObject.activeInHierarchy ? text.text.Replace('\n', ' ') : null;
+            }).Distinct();
+            return Assert.Single(shown);
         }
 
-        private void Click(string player, string button) => Deal.Stack(() => _p.Find<Button>(player, button).onClick.Invoke(), Board, Hands);
-        private string[] Board; private string[][] Hands;
+        private string Shown(string name) => Assert.Single(All.Select(v => _p.Text(v, name)).Distinct());
+
+        // Deals with the deck stacked; returns the playing seats' names in turn order, the dealer last.
+        private string[] Deal(string button, string board, params string[] hands)
+        {
+            Table.Stack(_p, button, board, hands);
+            _p.Do("a wait 2");
+            return Seats();
+        }
+
+        private string[] Seats() => H().Order.Where(s => H().Players[s].IsPlaying).Select(s => H().Players[s].Name).ToArray();
 
         [Fact]
-        public void Explore()
+        public void HandFromDealToShowdownThenGameOverAndRestart()
         {
             _p.Room("Poker", All);
-            Deal.Stack(() => _p.Find<Button>("a", "Start").onClick.Invoke(), new[] { "Ah", "Kh", "Qh", "Jh", "Th" },
-                new[] { "2c", "3d" }, new[] { "2d", "3c" }, new[] { "7s", "8s" });
-            var n = Seats();
+            var n = Deal("Start", "Ah Kh Qh Jh Th", "2c 3d", "2d 3c", "7s 8s");
             string x = n[0], y = n[1], z = n[2];
-            _out.WriteLine(_p.Do("a wait 2", $"{x} click Bid", $"{y} pick Bid Amount 1", $"{y} click Bid", $"{z} click Fold", $"{x} click Bid", "a wait 3"));
-            _out.WriteLine(_p.Do($"{x} click Bid", $"{y} click Bid", "a wait 3", $"{x} click Bid", $"{y} click Bid", "a wait 3", $"{x} click Bid", $"{y} click Bid", "a wait 3"));
-            _out.WriteLine(Seat(x, "Tokens") + Seat(y, "Tokens") + Seat(z, "Tokens"));
+            Assert.Equal(new[] { "Bid : 0", "Bid : 50", "Bid : 100", "Dealer" },
+                new[] { Seat(x, "Bid"), Seat(y, "Bid"), Seat(z, "Bid"), Seat(z, "Dealer") });
+            // each sees his own two cards only
+            foreach (var v in All)
+                Assert.Equal(P(v, v).Hand, _p.Machine(v).FindAll<Card>().Where(c => c.GetComponent<SpriteRenderer>().sprite.name != "Back"));
+            // x calls, y raises by the last bid, z folds, x calls; then checks through the river: the board ties x and y
+            _p.Do($"{x} click Bid", $"{y} pick Bid Amount 1", $"{y} click Bid", $"{z} click Fold", $"{x} click Bid", "a wait 3");
+            Assert.Equal("Current Pot : 500 Tokens", Shown("Pot"));
+            for (var i = 0; i < 3; i++)
+                _p.Do($"{x} click Bid", $"{y} click Bid", "a wait 3");
+            Assert.Equal(new[] { "Tokens : 10 050", "Tokens : 10 050", "Tokens : 9 900", "Quint", "Winner", "Winner", null },
+                new[] { Seat(x, "Tokens"), Seat(y, "Tokens"), Seat(z, "Tokens"), Seat(x, "Bid"), Seat(x, "Winner"), Seat(y, "Winner"), Seat(z, "Winner") });
+            Assert.False(_p.Find<Button>("b", "Next Hand").gameObject.activeInHierarchy);
+            // the next hand: the dealer moves on; all go all-in and x's kings take the whole pot
+            Assert.Equal(new[] { y, z, x }, Deal("Next Hand", "2c 7d 9s Jh Kc", "Jd Js", "9h 9d", "Ks Kd"));
+            _p.Do($"{y} pick Bid Amount 999", $"{y} click Bid", $"{z} click Bid", $"{x} click Bid", "a wait 12");
+            Assert.Equal(new[] { "Tokens : 30 000", "Tokens : 0", "Tokens : 0", "Trips" },
+                new[] { Seat(x, "Tokens"), Seat(y, "Tokens"), Seat(z, "Tokens"), Seat(y, "Bid") });
+            // the game over, and the master's restart gives everyone 10 000 again
+            _p.Do("a click Next Hand");
+            Assert.Equal(x + " has won!", Shown("Game Winner"));
+            _p.Do("a click Restart", "a wait 2");
+            Assert.False(_p.Find<Transform>("b", "End Game").gameObject.activeSelf);
+            Assert.Equal(new[] { "Tokens : 10 000", "Tokens : 9 950", "Tokens : 9 900" }, Seats().Select(s => Seat(s, "Tokens")).ToArray());
+        }
+
+        [Fact]
+        public void ConsoleCommands()
+        {
+            _p.Start("Poker", All);
+            _p.Do("a wait 2");
+            Assert.Contains("- set <player> <amount>: set a player's tokens.", _p.Cmd("a", "help"));
+            Assert.Equal("Set tokens of b to 500", _p.Cmd("a", "SET b 500"));
+            Assert.Equal("Tokens : 500", Seat("b", "Tokens"));
+            Assert.Equal("Added 1500 tokens to b", _p.Cmd("a", "add b 1500"));
+            Assert.Equal("Tokens : 2 000", Seat("b", "Tokens"));
+            Assert.Equal("Removed 2500 tokens from b", _p.Cmd("a", "remove b 2500"));
+            Assert.Equal("Tokens : 0", Seat("b", "Tokens"));
+            var n = Seats();
+            Assert.Equal("Folded the current player.", _p.Cmd("a", "fold"));
+            Assert.True(All.All(v => !P(v, n[0]).IsPlaying && P(v, n[0]).Hand.Count == 0));
+            // the turn passes on, over b who has no tokens
+            Assert.Equal(n[1] == "b" ? n[2] : n[1], Assert.Single(All, v => _p.Find<Button>(v, "Fold").gameObject.activeInHierarchy));
+            Assert.Equal("Started a new game.", _p.Cmd("a", "new"));
+            _p.Do("a wait 2");
+            Assert.Equal(30000 - 150, All.Sum(v => P("a", v).Tokens));
+            Assert.Equal("Kicked player c", _p.Cmd("a", "kick c"));
+            Assert.Equal(0, _p.Machine("c").Scene);
+            Assert.Equal(new PokerPlayer[2], new[] { "a", "b" }.Select(v => P(v, "c")));
+            Assert.Equal("Unknown command name.", _p.Cmd("a", "dance"));
+            Assert.Equal("Invalid arguments.", _p.Cmd("a", "set b ten"));
+            Assert.Equal("Invalid command syntax.", _p.Cmd("a", "kick \"c"));
+        }
+
+        [Fact]
+        public void AllInCallIsCappedAndABrokePlayerSitsOut()
+        {
+            _p.Room("Poker", All);
+            var n = Deal("Start", "2c 7d 9s Jh Kc", "Ks Kd", "9h 9d", "Jd Js");
+            string x = n[0], y = n[1], z = n[2];
+            _p.Cmd("a", $"set {z} 5000");
+            _p.Do($"{x} pick Bid Amount 999", $"{x} click Bid", $"{y} click Fold");
+            // z, with 5 000 left, may only call x's 10 000 with all his tokens
+            Assert.Equal(("5 000", 0f), (_p.Text(z, "Bid Text"), _p.Find<Slider>(z, "Bid Amount").maxValue));
+            _p.Do($"{z} click Bid", "a wait 12");
+            Assert.Equal(new[] { "Tokens : 15 150", "Tokens : 9 950", "Tokens : 0" },
+                new[] { Seat(x, "Tokens"), Seat(y, "Tokens"), Seat(z, "Tokens") });
+            // z sits out: no cards, greyed, no blind; x deals and y pays the 50
+            _p.Do("a click Next Hand", "a wait 2");
+            Assert.Equal(new[] { "Bid : 100", "Bid : 50", null, "Dealer" }, new[] { Seat(x, "Bid"), Seat(y, "Bid"), Seat(z, "Bid"), Seat(x, "Dealer") });
+            Assert.True(All.All(v => P(v, z).Hand.Count == 0 && !P(v, z).IsPlaying));
+            Assert.Equal(0.7f, _p.Find<Image>("a", $"Seat {H().Players.IndexOf(P("a", z)) + 1}").color.r, 3);
+            _p.Do($"{y} click Bid");
+            Assert.True(_p.Find<Button>(x, "Bid").gameObject.activeInHierarchy);
+        }
+
+        // HandCheck.CheckWinner on cards made on a machine: each hand is two cards against the board.
+        private static List<int> Winners(string board, List<HandCheck.HandCode> best, params string[] hands)
+        {
+            var m = new Machine("cards");
+            Card[] Make(string cards) => m.Run(() => cards.Split(' ').Select(c =>
+            {
+                var card = new GameObject(c).AddComponent<Card>();
+                (card.Suit, card.Value) = ((ESuit) (Table.Code(c) / 13), (EValue) (Table.Code(c) % 13));
+                return card;
+            }).ToArray());
+            var players = hands.Select(h => h == null ? null : new PokerPlayer(h, h, 0) { Hand = Make(h.TrimStart('-')).ToList(), IsPlaying = h[0] != '-' });
+            return HandCheck.CheckWinner(players.ToList<CardPlayer>(), Make(board), best);
+        }
+
+        [Fact]
+        public void HandCheckRanksHandsUpToStraightFlush()
+        {
+            var best = new List<HandCheck.HandCode>();
+            // each hand beats the ones before it
+            string[] low = { "2c 3d", "Kd 5c", "Jd 9c", "7c 7s", "8c Td", "Ah 2h" }, high = { "3h 5h", "Ts Td", "2s 2h", "Kh 9h" };
+            for (var k = 1; k <= low.Length; k++)
+                Assert.Equal(new[] { k - 1 }, Winners("4h 7h 9h Jc Ks", best, low[..k]));
+            for (var k = 1; k <= high.Length; k++)
+                Assert.Equal(new[] { k - 1 }, Winners("2c 2d Th Jh Qh", best, high[..k]));
+            Assert.Equal(new[] { High, Pair, DoublePair, Trips, Straight, Flush }, best.Skip(15).Take(6));
+            Assert.Equal(new[] { Flush, Full, Quads, Quint }, best.Skip(27));
+            // A-2-3-4-5 is the lowest straight, 10 to Ace the highest, and Q-K-A-2-3 none
+            best.Clear();
+            Assert.Equal(new[] { 2 }, Winners("Ah 2d 3c 4s 9h", best, "5d Kc", "Qc Kd", "5c 6d"));
+            Assert.Equal(new[] { 1 }, Winners("Ah 2d 3c Qs Kd", best, "4h 9c", "Jc Th"));
+            Assert.Equal(new[] { Straight, High, Straight, High, Straight }, best);
+        }
+
+        [Fact]
+        public void HandCheckKickersAndTies()
+        {
+            var best = new List<HandCheck.HandCode>();
+            Assert.Equal(new[] { 0 }, Winners("Kh Kd 7c 4s 2h", best, "Ac 3d", "Qc Jd"));      // pair: kicker
+            Assert.Equal(new[] { 0 }, Winners("Ah Ad 8c 5s 3h", best, "8d 2c", "5d Kc"));      // two pairs: second pair first
+            Assert.Equal(new[] { 1 }, Winners("Ah Ad 8c 8s 3h", best, "Qc Jd", "Kc 2d"));      // two pairs: then kicker
+            Assert.Equal(new[] { 0 }, Winners("9h 9d 5c 5s 2h", best, "9c 2d", "5d Ac"));      // full: the three first
+            Assert.Equal(new[] { 0 }, Winners("Ah 9h 6h 3c 2d", best, "Kh 4h", "Qh Jh"));      // flush: every card
+            Assert.Equal(new[] { 0, 1 }, Winners("Ah Kh Qd Js 9c", best, "2c 3d", "4c 5d"));   // the best five only
+            best.Clear();
+            // a null seat and one not playing get Unknown and never win
+            Assert.Equal(new[] { 2, 3 }, Winners("Ah 2d 3c 4s 9h", best, null, "-5c 6d", "5d Kc", "5h Kd"));
+            Assert.Equal(new[] { Unknown, Unknown, Straight, Straight }, best);
         }
     }
 }
