@@ -1,3 +1,4 @@
+// Stand-in for the Unity player's part: one machine per player, frames, and the players' typed clicks and keys.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

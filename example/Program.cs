@@ -1,3 +1,4 @@
+// The start: the Unity player's part, played on the stand-ins of stubs/.
 using System;
 using System.IO;
 using Example;

@@ -1,3 +1,4 @@
+// Stand-in for the editor's scene files: the four scenes of the build, made in code.
 using System.Linq;
 using System.Reflection;
 using _3D_Games;
