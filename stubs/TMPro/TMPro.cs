@@ -35,9 +35,9 @@ namespace TMPro
             }
         }
 
-        public bool isFocused { get; private set; }
-
-        public void ActivateInputField() => isFocused = true;
+        public void ActivateInputField()
+        {
+        }
     }
 
     public class TMP_Dropdown : Selectable
@@ -45,10 +45,6 @@ namespace TMPro
         public class OptionData
         {
             public string text;
-
-            public OptionData()
-            {
-            }
 
             public OptionData(string text)
             {

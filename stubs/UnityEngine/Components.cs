@@ -11,10 +11,8 @@ namespace UnityEngine
         internal readonly List<Component> Components = new List<Component>();
         internal readonly Machine Machine;
 
-        public GameObject(string name = "New Game Object", params Type[] components) : this(name, Machine.Current)
+        public GameObject(string name = "New Game Object") : this(name, Machine.Current)
         {
-            foreach (var type in components)
-                AddComponent(type);
         }
 
         internal GameObject(string name, Machine machine)
@@ -214,12 +212,6 @@ namespace UnityEngine
             return new Coroutine { Routine = running };
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-                routine.Routine.Done = true;
-        }
-
         public void StopAllCoroutines()
         {
             foreach (var routine in gameObject.Machine.Routines.Where(r => r.Owner == this))
@@ -305,13 +297,6 @@ namespace UnityEngine
         {
             get => _parent;
             set => SetParent(value);
-        }
-
-        public int childCount => Children.Count;
-
-        public Transform GetChild(int index)
-        {
-            return Children[index];
         }
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)

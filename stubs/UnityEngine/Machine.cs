@@ -42,7 +42,6 @@ namespace UnityEngine
 
         public string Name { get; }
         public int Scene { get; private set; } = -1;
-        public IEnumerable<GameObject> Objects => Live.ToList();
 
         public IEnumerable<T> FindAll<T>(bool includeInactive = false)
         {
@@ -66,12 +65,6 @@ namespace UnityEngine
             foreach (var machine in All.ToList())
                 if (!machine.Quit)
                     machine.Run(machine.RunFrame);
-        }
-
-        public static void RunFor(float seconds)
-        {
-            for (var t = 0f; t < seconds - 0.0001f; t += Step)
-                Frame();
         }
 
         public void Run(Action action)

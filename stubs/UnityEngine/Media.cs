@@ -172,15 +172,8 @@ namespace UnityEngine
         {
             if (count <= 0 || stride <= 0)
                 throw new ArgumentException("Attempting to create a zero length compute buffer");
-            this.count = count;
-            this.stride = stride;
-            this.type = type;
             _data = new byte[count * stride];
         }
-
-        public int count { get; }
-        public int stride { get; }
-        public ComputeBufferType type { get; }
 
         public void SetData(Array data) => Copy(data, 0, 0, data.Length, true);
         public void GetData(Array data) => Copy(data, 0, 0, data.Length, false);
