@@ -22,6 +22,7 @@ namespace Example
         private readonly Dictionary<string, Machine> _players = new Dictionary<string, Machine>();
         private readonly Dictionary<Machine, Dictionary<object, string>> _shown = new Dictionary<Machine, Dictionary<object, string>>();
         private readonly HashSet<Machine> _grounded = new HashSet<Machine>();
+        private readonly Dictionary<Machine, Selectable> _clicked = new Dictionary<Machine, Selectable>();
 
         public Host(TextWriter output, string dataPath)
         {
@@ -134,7 +135,7 @@ namespace Example
 
         // The object is named by the longest run of leading words that names one (all of them when whole);
         // the words after it are the value.
-        private static string Use<T>(Machine machine, string[] args, bool whole, Func<T, bool> kind,
+        private string Use<T>(Machine machine, string[] args, bool whole, Func<T, bool> kind,
             Func<T, string, string> act) where T : Selectable
         {
             for (var n = args.Length; n > 0 && (n == args.Length || !whole); n--)
@@ -142,9 +143,15 @@ namespace Example
                 var found = Matches<T>(machine, string.Join(" ", args.Take(n))).Where(kind).ToList();
                 if (found.Count == 0)
                     continue;
-                var target = found.FirstOrDefault(s => s.gameObject.activeInHierarchy && s.enabled && s.interactable);
-                if (target == null)
+                var usable = found.Where(s => s.gameObject.activeInHierarchy && s.enabled && s.interactable).ToList();
+                if (usable.Count == 0)
                     return found.Any(s => s.gameObject.activeInHierarchy) ? "not interactable" : "not shown";
+                // Successive clicks on a name that several objects share go to each of them in turn.
+                var target = whole
+                    ? usable[(usable.IndexOf(_clicked.GetValueOrDefault(machine) as T) + 1) % usable.Count]
+                    : usable[0];
+                if (whole)
+                    _clicked[machine] = target;
                 try
                 {
                     return machine.Run(() => act(target, string.Join(" ", args.Skip(n))));
@@ -175,12 +182,18 @@ namespace Example
             }
         }
 
-        // The ground of the Secret scene: the body touches it at or below height 1 unless it moves up.
+        // The ground of the Secret scene: the body touches it at or below height 1 unless it moves up, and
+        // stops on it when it came down onto it in the last step.
         private void Collide(Machine machine)
         {
             var body = machine.FindAll<Rigidbody>().FirstOrDefault();
             if (body != null && body.position.y <= 1 && body.velocity.y <= 0)
             {
+                if (body.position.y - body.velocity.y * Machine.Step > 0.999f)
+                {
+                    body.position = new Vector3(body.position.x, 1, body.position.z);
+                    body.velocity.y = 0;
+                }
                 _grounded.Add(machine);
                 machine.Run(() => body.gameObject.SendMessage("OnCollisionStay", new Collision(Vector3.up)));
             }

@@ -82,7 +82,7 @@ namespace Example
             Set(menu, ("_playerList", players), ("_leaveButton", Btn("Leave", room, menu.OnClick_LeaveRoom)),
                 ("_startButton", start), ("_optionsButton", Btn("Room Options", room, menu.OnClick_ToggleOptions)),
                 ("_options", options), ("_isPrivate", Tog("Private", options, menu.OnToggle_UpdatePrivate)),
-                ("_canJoin", Tog("Can Join", options, menu.OnToggle_UpdateCanJoin)), ("_maxPlayers", roomMax),
+                ("_canJoin", Tog("Can Join", options, menu.OnToggle_UpdateCanJoin, true)), ("_maxPlayers", roomMax),
                 ("_nbPlayersText", Text("Max Players", roomMax, "8")), ("_gameObject", game.gameObject), ("_gameText", game),
                 ("_gameChoice", Drop("Game", room, new[] { "Poker", "President", "Secret" },
                     menu.OnDropdownValueChanged_SetGame)));
@@ -318,7 +318,7 @@ namespace Example
                 ("_pauseText", Label(pause)));
             var sliders = new UnityAction[] { mixer.ChangeMasterVolume, mixer.ChangeSfxVolume, mixer.ChangeMusicVolume }
                 .Zip(new[] { "Master Volume", "SFX Volume", "Music Volume" }, (a, n) => Sld(n, volumes, 0, 100, a)).ToArray();
-            labels = sliders.Select(s => Text(s.name, s)).ToArray();
+            labels = sliders.Select(s => Text(s.name, volumes)).ToArray();
             Set(mixer, ("_mixer", Mixer()), ("_masterVolume", sliders[0]), ("_sfxVolume", sliders[1]),
                 ("_musicVolume", sliders[2]), ("_masterVolumeText", labels[0]), ("_sfxVolumeText", labels[1]),
                 ("_musicVolumeText", labels[2]));
@@ -378,10 +378,11 @@ namespace Example
             return Style<Button, ButtonStyle>(go);
         }
 
-        private static Toggle Tog(string name, Object parent, UnityAction change)
+        private static Toggle Tog(string name, Object parent, UnityAction change, bool on = false)
         {
             var go = Go(name, parent);
             var toggle = go.AddComponent<Toggle>();
+            toggle.isOn = on;
             Go("Background", go).AddComponent<Image>();
             Go("Checkmark", go).AddComponent<Image>();
             if (change != null)

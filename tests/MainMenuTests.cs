@@ -90,7 +90,7 @@ namespace Tests
         [Fact]
         public void RoomScreenListsPlayersStartsKicksLeavesAndHandsOver()
         {
-            _p.Connect("a", "b", "c");
+            _p.Connect("a", "b", "c", "d");
             _p.Do("a type Room Name t", "a click Create");
             Assert.Equal("Waiting for other players...", Label("a", "Start"));
             _p.Do("b click t", "c click t");
@@ -98,6 +98,15 @@ namespace Tests
             Assert.Equal("Waiting for owner to start...", Label("b", "Start"));
             Assert.Equal("a,b,c", Names("c"));
             Assert.Contains("b: cannot click a: not interactable", _p.Do("b click a", "a click Room Options"));
+            // Two left can start; the leaver's own room for two waits; so does d, alone in it after a handover.
+            _p.Do("b click Leave", "b type Room Name u", "b pick Max Players 2", "b click Create");
+            Assert.Equal(("Start Game", "Waiting for other players..."), (Label("a", "Start"), Label("b", "Start")));
+            Assert.NotNull(_p.Find<TMP_Text>("d", "1/2"));
+            _p.Do("d type Room Name s", "d click Create", "d pick Game Secret");
+            Restart("d");
+            _p.Do("d click Connect", "d click u", "b click Leave");
+            Assert.Equal(("Waiting for other players...", true), (Label("d", "Start"), Shown("d", "Room Options")));
+            _p.Do("b click t");
             // A max players slider that stops at 2 makes three players too many.
             var max = _p.Find<Slider>("a", "Max Players");
             _p.Machine("a").Run(() => max.maxValue = 2);

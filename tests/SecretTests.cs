@@ -78,19 +78,19 @@ namespace Tests
         public void WalkJumpFreecamMenuAndFall()
         {
             Secret();
-            Moved("key W", new Vector3(0, -0.05f, 1));
+            Moved("key W", new Vector3(0, 0, 1));
             _play.Find<Transform>("alice", "Camera").localEulerAngles = new Vector3(0, 90, 0);
-            Moved("key W", new Vector3(1, -0.05f, 0));
+            Moved("key W", new Vector3(1, 0, 0));
             Moved("key F", Vector3.zero);
             Moved("key W", Vector3.zero);
             Moved("key F", Vector3.zero);
-            Moved("key D", new Vector3(0, -0.05f, -1));
+            Moved("key D", new Vector3(0, 0, -1));
             Moved("key Escape", Vector3.zero);
             Moved("key W", Vector3.zero);
             Moved("key Escape", Vector3.zero);
             Moved("key Space", new Vector3(0, 2.25f, -0.5f));
             _play.Do("alice key Space");
-            Assert.True(_body.position.y < 1);
+            Assert.Equal(1, _body.position.y);
             _body.position = new Vector3(0, -30, 0);
             _play.Do("alice wait 0");
             Assert.True(_body.position.y > 60);

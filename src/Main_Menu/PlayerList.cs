@@ -86,6 +86,8 @@ namespace Main_Menu
             foreach (PlayerListing listing in _listings)
                 Destroy(listing.gameObject);
             _listings.Clear();
+            _nbPlayer = 1;
+            _nbPlayers.minValue = 1;
         }
 
         /// <summary>

@@ -111,10 +111,19 @@ namespace Main_Menu
                 _gameChoice.gameObject.SetActive(true);
                 _gameObject.SetActive(false);
                 // The dropdown shows the game already set on the room, not the new host's saved
-                // choice.
+                // choice; an unchanged value is pushed by hand, as in OnEnable.
+                int game = _gameChoice.value;
                 _gameChoice.value = _gameChoice.options.FindIndex(x =>
                     x.text == (string) PhotonNetwork.CurrentRoom.CustomProperties["Game"]);
+                if (_gameChoice.value == game)
+                    OnDropdownValueChanged_SetGame();
             }
+        }
+
+        public override void OnPlayerLeftRoom(Player otherPlayer)
+        {
+            // The player requirement comes back down to what the game needs.
+            UpdateGameMaxPlayers();
         }
 
         #endregion
@@ -185,6 +194,8 @@ namespace Main_Menu
                     _maxPlayers.minValue = 2;
                     break;
             }
+            // Raised to the players present, so Max Players can't go below them.
+            _maxPlayers.minValue = Mathf.Max((int) _maxPlayers.minValue, PhotonNetwork.CurrentRoom.PlayerCount);
             _playerList.UpdateButton();
         }
         
