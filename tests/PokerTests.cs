@@ -75,6 +75,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AJoinDealsAgainAndALeaverKeepsTheTurnOnIt()
+        {
+            _p.Room("Poker", All);
+            _p.Connect("d");
+            var n = Deal("Start", "");
+            // d joins as the flop is drawn: every machine deals the new hand, and shows its eight cards only
+            _p.Do($"{n[0]} click Bid", $"{n[1]} click Bid", $"{n[2]} click Bid", "d click table", "a wait 4");
+            Assert.All(All.Append("d"), v => Assert.Equal(8, _p.Machine(v).FindAll<Card>().Count()));
+            // one seated before the small blind leaves while the small blind is on turn: the call is still his
+            n = Seats();
+            _p.Do($"{n[0]} click Bid", $"{n[1]} click Bid");
+            _p.Cmd("a", "kick " + (n[0] == "a" ? n[1] : n[0]));
+            _p.Do($"{n[2]} click Bid");
+            Assert.Equal(new[] { "Bid : 100", "Tokens : 9 900" }, new[] { Seat(n[2], "Bid"), Seat(n[3], "Tokens") });
+        }
+
+        [Fact]
         public void ConsoleCommands()
         {
             _p.Start("Poker", All);

@@ -134,8 +134,8 @@ namespace Tests
             // as many cards as the trick, of its value or higher; a joker or a Two closes it
             Assert.Equal(new[] { false, true, false, true, true }, new[] { "4d", "6h", "6h 6d", "5s", "2d" }.Select(x => Can(b, x)));
             Put(b, "5s");
-            // the same value again: that value only
-            Assert.Equal(new[] { false, true, false, false }, new[] { "6s", "5c", "2s", "X2" }.Select(x => Can(c, x)));
+            // the same value again: that value only, or a joker
+            Assert.Equal(new[] { false, true, false, true }, new[] { "6s", "5c", "2s", "X2" }.Select(x => Can(c, x)));
             Assert.False(_p.Find<Button>(c, "Play").interactable);
         }
 
@@ -180,13 +180,43 @@ namespace Tests
             Assert.Equal(new[] { "Scum", "President", "Neutral" }, n.Select(x => Seat(x, "Result")));
         }
 
+        private string Deck(string v) => string.Join(" ", H(v).Players.Select(x => x.Name + ":" + string.Join(",", x.Hand.Select(c => $"{c.Uid}{c.Value}{c.Suit}"))));
+
+        [Fact]
+        public void AJoinerSitsOutAsScumThenIsDealtIn()
+        {
+            _p.Room("President", _all);
+            _p.Connect("d");
+            var n = Deal("Start", Of("A", "hdsc") + " " + Of("KQJT") + " 9h 9d", Of("876524"));
+            string a = n[0], b = n[1], c = n[2];
+            // four of a kind turns play downward; d joins when a is out, and is ranked Scum all the same
+            Put(a, Of("A", "hdsc"));
+            _p.Do($"{b} click Pass", $"{c} click Pass", $"{a} click Pass");
+            Dump(a, "KQJT", b, c);
+            _p.Do($"{a} click Pass");
+            Put(a, "9h 9d");
+            _p.Do("d click table", "a wait 1");
+            Dump(b, "876524", c);
+            Assert.Equal(new[] { "President", "VicePres", "HighScum", "Scum" }, n.Append("d").Select(x => Seat(x, "Result")));
+            // the next game, with two packs: d's machine deals as the others do, and the exchange goes on
+            _all = new[] { "a", "b", "c", "d" };
+            _p.Cmd("a", "double");
+            _p.Do("a click New Game", "a wait 12");
+            foreach (var (v, k) in new[] { (a, 2), (b, 1) })
+                _p.Do(P(v, v).Hand.Select(x => x.Suit == ESuit.Jokers ? "Joker" : x.Value + " of " + x.Suit).Distinct()
+                    .Take(k).Select(x => $"{v} click {x}").Append($"{v} click Give").ToArray());
+            _p.Do("a wait 2");
+            Assert.All(_all, v => Assert.Equal(Deck("a"), Deck(v)));
+            Assert.Equal("28 Cards", Seat("d", "Cards"));
+            Turn();
+        }
+
         [Fact]
         public void EveryClientDealsTheSameDeckToTheMaxOrderSeats()
         {
             _all = new[] { "a", "b", "c", "d" };
             _p.Start("President", _all);
             _p.Do("a wait 9");
-            string Deck(string v) => string.Join(" ", H(v).Players.Select(x => x.Name + ":" + string.Join(",", x.Hand.Select(c => $"{c.Uid}{c.Value}{c.Suit}"))));
             foreach (var v in _all)
             {
                 Assert.Equal(new[] { 0, 3, 1, 2 }, H(v).Order);

@@ -43,7 +43,9 @@ namespace Card_Games
         private void InitPlayers(string[] uidList, string[] nameList, int seed)
         {
             NewPlayerWait = true;
+            StopAllCoroutines();
             Random.InitState(seed);
+            Players.ForEach(x => x?.ClearPlayer());
             Players.Clear();
             SpecialInit(uidList, nameList);
             Order = GetMaxOrder().Where(s => s < Players.Count && Players[s] != null).ToList();

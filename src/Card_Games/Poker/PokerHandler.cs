@@ -554,7 +554,9 @@ namespace Card_Games.Poker
             Players[leaving] = null;
             Order.RemoveAt(order);
 
-            if (order == CurrentTurn)
+            if (order < CurrentTurn)
+                CurrentTurn--;
+            else if (order == CurrentTurn)
             {
                 CurrentTurn = CurrentTurn == 0 ? Order.Count - 1 : CurrentTurn - 1;
                 StartCoroutine(NextTurn());

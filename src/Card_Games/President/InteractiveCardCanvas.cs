@@ -160,7 +160,7 @@ namespace Card_Games.President
             if (sel.Count == 0 || (_nbPlayCards != 0 && sel.Count != _nbPlayCards) || vals.Exists(x => x.Value != vals[0].Value))
                 return false;
             if (vals.Count == 0 || vals[0].Value == (int) EValue.Two)
-                return !_skip;
+                return vals.Count == 0 || !_skip;
             if (_skip)
                 return vals[0].Value == (int) _value;
             return _nbPlayCards == 0 || (_ascending ? vals[0].Value >= (int) _value : vals[0].Value <= (int) _value);

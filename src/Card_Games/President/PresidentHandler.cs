@@ -147,6 +147,10 @@ namespace Card_Games.President
                 }
             }
             _middle.Clear();
+
+            /* A player who joined gets ranks and order before the cards. */
+            if (PhotonNetwork.IsMasterClient)
+                AskInfo();
         }
 
         protected override bool InitBoardSpecial()
@@ -679,7 +683,7 @@ namespace Card_Games.President
             if (Players.FindIndex(x => ((PresidentPlayer) x).Rank == PRank.President || ((PresidentPlayer) x).NextRank == PRank.President) == -1)
                 yield break;
             
-            AssignNextRank(_ascending ? EValue.Zero : EValue.Joker, posInc);
+            AssignNextRank(_ascending ? EValue.Zero : EValue.Three, posInc);
             if (PhotonNetwork.IsMasterClient)
                 _newPlayerBlock = true;
         }
