@@ -56,9 +56,13 @@ namespace Tests
                 Put(player, Of(v.ToString()));
         }
 
+        // The names of the cards in that player's hand, as seen on the viewer's machine.
+        private IEnumerable<string> Hand(string viewer, string name) =>
+            P(viewer, name).Hand.Select(x => x.Suit == ESuit.Jokers ? "Joker" : x.Value + " of " + x.Suit);
+
         private bool Holds(string name, string cards) => _all.All(v =>
         {
-            var hand = P(v, name).Hand.Select(x => x.Suit == ESuit.Jokers ? "Joker" : x.Value + " of " + x.Suit).ToList();
+            var hand = Hand(v, name).ToList();
             return cards.Split(' ').All(c => hand.Remove(Name(c)));
         });
 
@@ -203,8 +207,7 @@ namespace Tests
             _p.Cmd("a", "double");
             _p.Do("a click New Game", "a wait 12");
             foreach (var (v, k) in new[] { (a, 2), (b, 1) })
-                _p.Do(P(v, v).Hand.Select(x => x.Suit == ESuit.Jokers ? "Joker" : x.Value + " of " + x.Suit).Distinct()
-                    .Take(k).Select(x => $"{v} click {x}").Append($"{v} click Give").ToArray());
+                _p.Do(Hand(v, v).Distinct().Take(k).Select(x => $"{v} click {x}").Append($"{v} click Give").ToArray());
             _p.Do("a wait 2");
             Assert.All(_all, v => Assert.Equal(Deck("a"), Deck(v)));
             Assert.Equal("28 Cards", Seat("d", "Cards"));
