@@ -554,6 +554,12 @@ namespace Card_Games.Poker
             Players[leaving] = null;
             Order.RemoveAt(order);
 
+            if (order < _firstPlayer)
+                _firstPlayer--;
+            else if (order == CurrentTurn && order == _firstPlayer)
+                _isFirstTurn = true;
+            _firstPlayer %= Order.Count;
+
             if (order < CurrentTurn)
                 CurrentTurn--;
             else if (order == CurrentTurn)
