@@ -90,16 +90,17 @@ namespace Tests
             _p.Do($"{n[2]} click Bid");
             Assert.Equal(new[] { "Bid : 100", "Tokens : 9 900" }, new[] { Seat(n[2], "Bid"), Seat(n[3], "Tokens") });
             // the first seat leaves: before the raiser, after a raise from the last seat, and on his turn on the flop;
+            // then the last seat leaves while the seat before it is on turn;
             // each time the flop is shown once the players left have answered the last raise, and the next seat opens it
             void Bid(params int[] seats) => _p.Do(seats.Select(s => $"{n[s]} click Bid").ToArray());
             void Raise(int s) => _p.Do($"{n[s]} pick Bid Amount 1", $"{n[s]} click Bid");
             _p.Connect("e");
             var leaver = "e";
-            for (var k = 0; k < 3; k++)
+            for (var k = 0; k < 4; k++)
             {
                 _p.Do($"{leaver} click table", "a wait 4");
                 n = Seats();
-                leaver = n[0];
+                leaver = n[k == 3 ? 3 : 0];
                 if (k == 0)
                 {
                     Bid(0);
@@ -112,12 +113,13 @@ namespace Tests
                     Bid(0);
                 }
                 else
-                    Bid(0, 1, 2, 3);
+                    Bid(k == 2 ? new[] { 0, 1, 2, 3 } : new[] { 0, 1 });
                 _p.Do("a wait 3", $"{leaver} key Escape", $"{leaver} click Exit", $"{leaver} click Leave Room", $"{leaver} click Yes");
-                Bid(k == 0 ? new[] { 2, 3 } : k == 1 ? new[] { 1, 2 } : new int[0]);
+                Bid(k == 0 ? new[] { 2, 3 } : k == 1 ? new[] { 1, 2 } : k == 3 ? new[] { 2 } : new int[0]);
                 _p.Do("a wait 3");
-                Assert.Equal((3, true), (_p.Machine(n[1]).FindAll<Card>().Count(c => c.GetComponent<SpriteRenderer>().sprite.name != "Back") - 2,
-                    _p.Find<Button>(n[1], "Bid").gameObject.activeInHierarchy));
+                var opener = n[k == 3 ? 0 : 1];
+                Assert.Equal((3, true), (_p.Machine(opener).FindAll<Card>().Count(c => c.GetComponent<SpriteRenderer>().sprite.name != "Back") - 2,
+                    _p.Find<Button>(opener, "Bid").gameObject.activeInHierarchy));
             }
         }
 

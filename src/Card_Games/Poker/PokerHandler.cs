@@ -558,6 +558,8 @@ namespace Card_Games.Poker
                 _firstPlayer--;
             else if (order == CurrentTurn && order == _firstPlayer)
                 _isFirstTurn = true;
+            else if (order > CurrentTurn && CurrentTurn == Order.Count - 1)
+                _isFirstTurn = false;
             _firstPlayer %= Order.Count;
 
             if (order < CurrentTurn)
