@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Card_Games;
 using Card_Games.President;
@@ -94,6 +96,12 @@ namespace Tests
             Assert.Equal(new[] { "Two of Spades", "Joker", "Joker" }, _p.Machine(a).FindAll<Button>()
                 .Where(x => x.transform.parent.name == "Hand").OrderBy(x => x.transform.localPosition.x).Select(x => x.name).TakeLast(3));
             Assert.Equal(b, Turn());
+            // d joins while play goes the other way round; a new game seats all four alike on every machine
+            _p.Connect("d");
+            _p.Do("d click table", "a wait 1");
+            _p.Cmd("a", "new");
+            _p.Do("a wait 9");
+            Assert.All(new[] { "a", "b", "c", "d" }, v => Assert.Equal(new[] { 0, 3, 1, 2 }, H(v).Order));
         }
 
         [Fact]
@@ -122,6 +130,35 @@ namespace Tests
             Assert.Equal(new[] { "36 Cards", "Neutral" }, new[] { Seat(c, "Cards"), Seat(c, "Rank") });
             Assert.Equal("Invalid arguments.", _p.Cmd("a", "skip now"));
             Assert.Equal("Unknown command name.", _p.Cmd("a", "fold"));
+        }
+
+        [Fact]
+        public void MoreRanksMidGameLeaveAHigherScumWithoutMinister()
+        {
+            var errors = new StringWriter();
+            var stderr = Console.Error;
+            Console.SetError(errors);
+            _all = new[] { "a", "b", "c", "d", "e", "f" };
+            _p.Room("President", _all);
+            var n = Deal("Start", Of("345"), Of("678"), Of("9TJ"), Of("QKA"), "3c 4c 5c 6c 7c 8c 9c Tc Jc");
+            Dump(n[0], "345", n[1..]);
+            Dump(n[1], "678", n[2..]);
+            Dump(n[2], "9TJ", n[3..]);
+            _p.Cmd("a", "more");
+            Dump(n[3], "QKA", n[4..]);
+            Put(n[4], "3c");
+            _p.Do($"{n[5]} click Pass");
+            foreach (var c in "456789TJ")
+                Put(n[4], c + "c");
+            Assert.Equal(new[] { "President", "VicePres", "Neutral", "HigherScum", "HighScum", "Scum" }, n.Select(x => Seat(x, "Result")));
+            // the exchange goes on without a Minister for the Higher Scum
+            Deal("New Game");
+            foreach (var (v, k) in new[] { (n[0], 3), (n[1], 2) })
+                _p.Do(Hand(v, v).Take(k).Select(x => $"{v} click {x}").Append($"{v} click Give").ToArray());
+            _p.Do("a wait 2");
+            Console.SetError(stderr);
+            Assert.DoesNotContain("GiveCardsRpc", errors.ToString());
+            Turn();
         }
 
         [Fact]

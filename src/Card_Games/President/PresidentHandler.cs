@@ -352,9 +352,9 @@ namespace Card_Games.President
         {
             int p = Players.FindIndex(x => (int)((PresidentPlayer)x).Rank == rank);
             int n = Players.FindIndex(x => (int)((PresidentPlayer) x).Rank == 6 - rank);
-            bool l = Players[n].Uid == PhotonNetwork.LocalPlayer.UserId;
             if (p == -1 || n == -1 || cards == null)
                 return;
+            bool l = Players[n].Uid == PhotonNetwork.LocalPlayer.UserId;
             foreach (int id in cards)
             {
                 int index = Players[p].Hand.FindIndex(x => x.Uid == id);
@@ -654,10 +654,10 @@ namespace Card_Games.President
             int l = Order[CurrentTurn];
             int i = 1;
             int posInc = 0;
-            int o = _maxOrder.FindIndex(x => x == Order[posInc]);
-            var gps = _maxOrder;
+            var gps = new List<int>(_maxOrder);
             if (_reversed)
                 gps.Reverse();
+            int o = gps.FindIndex(x => x == Order[posInc]);
             posInc++;
             while (i < gps.Count && posInc < Order.Count)
             {
@@ -745,11 +745,10 @@ namespace Card_Games.President
         public void AskInfo()
         {
             int[] tmp1 = new int[Players.Count];
-            int[] tmp2 = new int[Order.Count];
+            int[] tmp2 = Order.ToArray();
             for (int i = 0; i < Players.Count; i++)
             {
-                tmp1[i] = (int) ((PresidentPlayer) Players[i]).Rank;
-                tmp2[i] = Order[i];
+                tmp1[i] = (int) (((PresidentPlayer) Players[i])?.Rank ?? PRank.Neutral);
             }
             PhotonView.RPC("NewPlayerInit", RpcTarget.Others, tmp1, tmp2);
         }

@@ -32,7 +32,7 @@ namespace Card_Games.President
         {
             gameObject.SetActive(true);
             Nickname.text = (string) args[0];
-            _rank.text = ((PRank) args[1]).ToString();
+            _rank.text = RankToString((PRank) args[1]);
             _nbCards.text = "0\nCards";
 
             if (_posInit)
