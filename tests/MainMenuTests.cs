@@ -79,6 +79,8 @@ namespace Tests
             Assert.True(Usable("b", "Create") && Shown("b", "Create"));
             Assert.Null(_p.Find<RoomListing>("b", "t"));
             Assert.Equal(new object[] { "t", 2, 1 }, new[] { "Room Name", "Max Players", "Private" }.Select(k => Pref("a", k)));
+            _p.Do("b click Join");
+            Assert.True(Usable("b", "Join"));
             _p.Do("b type Private Room Name x", "b click Join");
             Assert.True(Usable("b", "Join"));
             _p.Do("b type Private Room Name t", "b click Join", "c type Private Room Name t", "c click Join");
@@ -129,9 +131,11 @@ namespace Tests
             _p.Room("Poker", "a", "b");
             _p.Connect("c");
             Assert.Equal("2/8", _p.Text("c", "Room Players"));
-            _p.Do("a click Room Options", "a pick Max Players 4");
+            // Max Players, Private and Can Join reach OnRoomPropertiesUpdate under byte keys, which no callback may choke on.
+            Assert.DoesNotContain("Exception", _p.Logged("a click Room Options", "a pick Max Players 4"));
             Assert.Equal("2/4", _p.Text("c", "Room Players"));
-            _p.Do("a click Private", "a click Can Join", "c type Private Room Name table", "c click Join", "a pick Game Secret");
+            Assert.DoesNotContain("Exception",
+                _p.Logged("a click Private", "a click Can Join", "c type Private Room Name table", "c click Join", "a pick Game Secret"));
             Assert.Null(_p.Find<RoomListing>("c", "table"));
             Assert.True(Usable("c", "Join") && Shown("c", "Join"));
             Assert.Equal("Current game : Secret", _p.Text("b", "Current Game"));

@@ -31,6 +31,24 @@ namespace Tests
             return _output.ToString().Substring(start);
         }
 
+        // Runs the lines and returns what the game logged meanwhile (Debug writes to standard error).
+        public string Logged(params string[] lines)
+        {
+            var log = new StringWriter();
+            var stderr = Console.Error;
+            Console.SetError(log);
+            try
+            {
+                Do(lines);
+            }
+            finally
+            {
+                Console.SetError(stderr);
+            }
+
+            return log.ToString();
+        }
+
         public void Connect(params string[] players)
         {
             foreach (var player in players)

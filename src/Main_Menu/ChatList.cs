@@ -145,7 +145,7 @@ namespace Main_Menu
             foreach (System.Collections.DictionaryEntry entry in propertiesThatChanged)
             {
                 // Only a Game change is announced; other room properties pass silently.
-                if ((string) entry.Key == "Game")
+                if ((entry.Key as string) == "Game")
                 {
                     AddMessage("", $"<b><color=orange>Changed game to {EscapeRichText((string) entry.Value)}.</color></b>", false);
                     break;

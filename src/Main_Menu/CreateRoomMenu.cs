@@ -83,8 +83,10 @@ namespace Main_Menu
         {
             PlayerPrefs.SetString("Private Room Name", _privateRoomName.text);
             _privateRoomConnect.interactable = false;
-            // The button is enabled again only by OnJoinRoomFailed.
-            PhotonNetwork.JoinRoom(_privateRoomName.text);
+            // The button is enabled again by OnJoinRoomFailed, or here when the request is not sent (an
+            // empty name or no connection), as then no callback comes.
+            if (!PhotonNetwork.JoinRoom(_privateRoomName.text))
+                _privateRoomConnect.interactable = true;
         }
 
         #endregion

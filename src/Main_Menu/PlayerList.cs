@@ -30,11 +30,11 @@ namespace Main_Menu
                 _listings[index].SetPlayerInfo(newPlayer);
             else
                 AddPlayer(newPlayer);
-            // The last entry is only the new player when a new entry was added.
+            // The new player's entry is the one found, or else the last one, just added.
             if (PhotonNetwork.IsMasterClient)
             {
                 //set button active for master client
-                _listings[_listings.Count - 1].EnableButton();
+                _listings[index != -1 ? index : _listings.Count - 1].EnableButton();
             }
             
             //change game player requirement if too few players

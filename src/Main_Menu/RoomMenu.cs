@@ -205,7 +205,7 @@ namespace Main_Menu
 
             foreach (System.Collections.DictionaryEntry entry in propertiesThatChanged)
             {
-                if ((string)entry.Key == "Game")
+                if ((entry.Key as string) == "Game")
                 {
                     // The value comes from room properties set by another client, so rich text is
                     // disabled.

@@ -111,7 +111,7 @@ namespace Photon.Pun
         public static bool JoinRoom(string roomName)
         {
             var me = Me;
-            if (!me.Connected || me.Room != null)
+            if (!me.Connected || me.Room != null || string.IsNullOrEmpty(roomName))
                 return false;
             var room = Server.Rooms.Find(r => r.Name == roomName);
             var message = room == null ? "Game does not exist" : !room.IsOpen ? "Game closed" :

@@ -85,6 +85,8 @@ namespace Photon.Realtime
             get => _maxPlayers;
             set
             {
+                if (value != _maxPlayers)
+                    Tell(new Hashtable { { (byte) 255, value } });
                 _maxPlayers = value;
                 Server.Changed(this);
             }
@@ -95,6 +97,8 @@ namespace Photon.Realtime
             get => _isOpen;
             set
             {
+                if (value != _isOpen)
+                    Tell(new Hashtable { { (byte) 253, value } });
                 _isOpen = value;
                 Server.Changed(this);
             }
@@ -105,6 +109,8 @@ namespace Photon.Realtime
             get => _isVisible;
             set
             {
+                if (value != _isVisible)
+                    Tell(new Hashtable { { (byte) 254, value } });
                 _isVisible = value;
                 Server.Changed(this);
             }
@@ -115,6 +121,13 @@ namespace Photon.Realtime
             var changed = new Hashtable();
             foreach (DictionaryEntry entry in propertiesToSet)
                 CustomProperties[entry.Key] = changed[entry.Key] = entry.Value;
+            Tell(changed);
+        }
+
+        // A change reaches every player's OnRoomPropertiesUpdate; the built-in properties go under their byte
+        // codes (GamePropertyKey: MaxPlayers 255, IsVisible 254, IsOpen 253), and only when they change, as in PUN.
+        private void Tell(Hashtable changed)
+        {
             foreach (var player in Players.Values)
                 player.Client.Tell(t => t.OnRoomPropertiesUpdate(changed), this);
         }
