@@ -119,6 +119,7 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
+        public Rendering.IndexFormat indexFormat;
         public Vector3[] vertices = new Vector3[0];
         public Vector3[] normals = new Vector3[0];
         public int[] triangles = new int[0];

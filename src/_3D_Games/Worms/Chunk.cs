@@ -39,6 +39,7 @@ namespace _3D_Games.Worms
         public void Remove()
         {
             Mesh.Clear();
+            Destroy(Mesh);
             Destroy(gameObject);
         }
     }

@@ -213,7 +213,7 @@ namespace _3D_Games.Worms
             
             Vector3 position = GridOrigin + new Vector3(x * _gridSize.x, y * _gridSize.y, z * _gridSize.z) * ChunkSize;
             
-            Chunk chunk = Instantiate(_chunkTemplate, position, new Quaternion());
+            Chunk chunk = Instantiate(_chunkTemplate, position, Quaternion.identity);
             
             Mesh mesh = chunk.Mesh;
             
@@ -231,6 +231,7 @@ namespace _3D_Games.Worms
                 }
             }
             
+            mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
             mesh.vertices = vertices;
             mesh.triangles = meshTriangles;
             chunk.UpdateCollider();
