@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Card_Games;
 using Card_Games.President;
@@ -135,9 +133,6 @@ namespace Tests
         [Fact]
         public void MoreRanksMidGameLeaveAHigherScumWithoutMinister()
         {
-            var errors = new StringWriter();
-            var stderr = Console.Error;
-            Console.SetError(errors);
             _all = new[] { "a", "b", "c", "d", "e", "f" };
             _p.Room("President", _all);
             var n = Deal("Start", Of("345"), Of("678"), Of("9TJ"), Of("QKA"), "3c 4c 5c 6c 7c 8c 9c Tc Jc");
@@ -153,11 +148,9 @@ namespace Tests
             Assert.Equal(new[] { "President", "VicePres", "Neutral", "HigherScum", "HighScum", "Scum" }, n.Select(x => Seat(x, "Result")));
             // the exchange goes on without a Minister for the Higher Scum
             Deal("New Game");
-            foreach (var (v, k) in new[] { (n[0], 3), (n[1], 2) })
-                _p.Do(Hand(v, v).Take(k).Select(x => $"{v} click {x}").Append($"{v} click Give").ToArray());
-            _p.Do("a wait 2");
-            Console.SetError(stderr);
-            Assert.DoesNotContain("GiveCardsRpc", errors.ToString());
+            var gives = new[] { (v: n[0], k: 3), (v: n[1], k: 2) }.SelectMany(g =>
+                Hand(g.v, g.v).Take(g.k).Select(x => $"{g.v} click {x}").Append($"{g.v} click Give"));
+            Assert.DoesNotContain("Exception", _p.Logged(gives.Append("a wait 2").ToArray()));
             Turn();
         }
 
