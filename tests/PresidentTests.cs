@@ -60,6 +60,10 @@ namespace Tests
         private IEnumerable<string> Hand(string viewer, string name) =>
             P(viewer, name).Hand.Select(x => x.Suit == ESuit.Jokers ? "Joker" : x.Value + " of " + x.Suit);
 
+        // The higher ranks' exchange: each picks his first k cards and gives them.
+        private string[] Gives(params (string v, int k)[] picks) => picks.SelectMany(g =>
+            Hand(g.v, g.v).Distinct().Take(g.k).Select(x => $"{g.v} click {x}").Append($"{g.v} click Give")).ToArray();
+
         private bool Holds(string name, string cards) => _all.All(v =>
         {
             var hand = Hand(v, name).ToList();
@@ -148,9 +152,7 @@ namespace Tests
             Assert.Equal(new[] { "President", "VicePres", "Neutral", "HigherScum", "HighScum", "Scum" }, n.Select(x => Seat(x, "Result")));
             // the exchange goes on without a Minister for the Higher Scum
             Deal("New Game");
-            var gives = new[] { (v: n[0], k: 3), (v: n[1], k: 2) }.SelectMany(g =>
-                Hand(g.v, g.v).Take(g.k).Select(x => $"{g.v} click {x}").Append($"{g.v} click Give"));
-            Assert.DoesNotContain("Exception", _p.Logged(gives.Append("a wait 2").ToArray()));
+            Assert.DoesNotContain("Exception", _p.Logged(Gives((n[0], 3), (n[1], 2)).Append("a wait 2").ToArray()));
             Turn();
         }
 
@@ -236,8 +238,7 @@ namespace Tests
             _all = new[] { "a", "b", "c", "d" };
             _p.Cmd("a", "double");
             _p.Do("a click New Game", "a wait 12");
-            foreach (var (v, k) in new[] { (a, 2), (b, 1) })
-                _p.Do(Hand(v, v).Distinct().Take(k).Select(x => $"{v} click {x}").Append($"{v} click Give").ToArray());
+            _p.Do(Gives((a, 2), (b, 1)));
             _p.Do("a wait 2");
             Assert.All(_all, v => Assert.Equal(Deck("a"), Deck(v)));
             Assert.Equal("28 Cards", Seat("d", "Cards"));
