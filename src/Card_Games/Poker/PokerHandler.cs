@@ -75,17 +75,17 @@ namespace Card_Games.Poker
             NewPlayer = false;
             if (!PhotonNetwork.IsMasterClient) return;
             
-            var ids = new int[Players.Count];
-            for (var i = 0; i < ids.Length; i++) ids[i] = BaseTokens;
+            var tokens = new int[Players.Count];
+            for (var i = 0; i < tokens.Length; i++) tokens[i] = BaseTokens;
             
             for (var i = 0; i < Players.Count; i++)
             {
                 var p = _uIds.FindIndex(x => x == Players[i].Uid);
                 if (p != -1)
-                    ids[i] = _tokens[p];
+                    tokens[i] = _tokens[p];
             }
 
-            PhotonView.RPC("SetTokens", RpcTarget.AllViaServer, new object[] { ids });
+            PhotonView.RPC("SetTokens", RpcTarget.AllViaServer, new object[] { tokens });
         }
 
         protected override void NewGameSpecial()
@@ -206,20 +206,20 @@ namespace Card_Games.Poker
 
         protected override Vector2 GetPos(int index)
         {
-            var dur = index / 2;
-            switch (dur)
+            var seat = index / 2;
+            switch (seat)
             {
                 case 0 or 2 or 6:
-                    var x = dur == 0 ? -1 : dur == 2 ? 1 : 0;
+                    var x = seat == 0 ? -1 : seat == 2 ? 1 : 0;
                     return new Vector2(x * _positions.x + (index % 2 == 0 ? -1 : 1) * DeltaPos, -_positions.y);
 
                 case 1 or 3 or 7:
-                    var y = dur == 3 ? -1 : dur == 1 ? 1 : 0;
+                    var y = seat == 3 ? -1 : seat == 1 ? 1 : 0;
                     return new Vector2(y * _positions.x + (index % 2 == 0 ? -1 : 1) * DeltaPos, _positions.y);
 
                 case 4 or 5:
-                    return new Vector2((dur == 4 ? 1 : -1) * _positions.z,
-                        (dur == 4 ? 1 : -1) * (index % 2 == 0 ? -1 : 1) * DeltaPos);
+                    return new Vector2((seat == 4 ? 1 : -1) * _positions.z,
+                        (seat == 4 ? 1 : -1) * (index % 2 == 0 ? -1 : 1) * DeltaPos);
 
                 default:
                     return Vector2.zero;

@@ -744,13 +744,12 @@ namespace Card_Games.President
         [PunRPC]
         public void AskInfo()
         {
-            int[] tmp1 = new int[Players.Count];
-            int[] tmp2 = Order.ToArray();
+            int[] ranks = new int[Players.Count];
             for (int i = 0; i < Players.Count; i++)
             {
-                tmp1[i] = (int) (((PresidentPlayer) Players[i])?.Rank ?? PRank.Neutral);
+                ranks[i] = (int) (((PresidentPlayer) Players[i])?.Rank ?? PRank.Neutral);
             }
-            PhotonView.RPC("NewPlayerInit", RpcTarget.Others, tmp1, tmp2);
+            PhotonView.RPC("NewPlayerInit", RpcTarget.Others, ranks, Order.ToArray());
         }
 
         [PunRPC]
