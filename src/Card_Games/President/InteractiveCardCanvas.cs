@@ -84,7 +84,7 @@ namespace Card_Games.President
         {
             int r = (int) rank;
             bool higher = rank < PRank.Neutral;
-            _nbGive = Mathf.Max(0, (moreRanks ? 3 : 2) - Mathf.Min(r, 6 - r));
+            _nbGive = Mathf.Max(0, (moreRanks ? 3 : 2) - Mathf.Min(r, (int) PRank.Scum - r));
             for (int i = 0; i < _cards.Count; i++)
             {
                 _cards[i].Selected = !higher && i >= _cards.Count - _nbGive;

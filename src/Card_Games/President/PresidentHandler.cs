@@ -254,8 +254,8 @@ namespace Card_Games.President
             _dealingSecond = _doublePack;
             if (Players.FindIndex(x => ((PresidentPlayer) x).Rank == PRank.Scum) == -1)
                 return false;
-            int c = Players.FindIndex(x => !(x.Hand.FindIndex(y => y.Suit == ESuit.Clubs && y.Value == EValue.Queen) == -1));
-            int s = Players.FindIndex(x => !(x.Hand.FindIndex(y => y.Suit == ESuit.Spades && y.Value == EValue.Queen) == -1));
+            int c = Players.FindIndex(x => x.Hand.FindIndex(y => y.Suit == ESuit.Clubs && y.Value == EValue.Queen) != -1);
+            int s = Players.FindIndex(x => x.Hand.FindIndex(y => y.Suit == ESuit.Spades && y.Value == EValue.Queen) != -1);
             int ordC = Order.FindIndex(x => Players[x].Uid == Players[c].Uid);
             int diff = 0;
             while (Players[Order[(ordC + diff) % Players.Count]].Uid != Players[s].Uid)
@@ -351,7 +351,7 @@ namespace Card_Games.President
         public void GiveCardsRpc(int[] cards, int rank)
         {
             int p = Players.FindIndex(x => (int)((PresidentPlayer)x).Rank == rank);
-            int n = Players.FindIndex(x => (int)((PresidentPlayer) x).Rank == 6 - rank);
+            int n = Players.FindIndex(x => (int)((PresidentPlayer) x).Rank == (int) PRank.Scum - rank);
             if (p == -1 || n == -1 || cards == null)
                 return;
             bool l = Players[n].Uid == PhotonNetwork.LocalPlayer.UserId;
@@ -523,7 +523,7 @@ namespace Card_Games.President
             {
                 pos = CurrentTurn;
             }
-            if ((int) val == (_ascending ? 0 : 1))
+            if (val == (_ascending ? EValue.Zero : EValue.Three))
             {
                 int s = Players.FindIndex(x => ((PresidentPlayer)x).NextRank == PRank.Scum);
                 ((PresidentPlayer) Players[Order[pos]]).NextRank = PRank.Scum;

@@ -79,7 +79,7 @@ namespace _3D_Games.Worms
 
         public void OnClick_Randomize()
         {
-            NbOctave = NbOctave = (int) _details.value;
+            NbOctave = (int) _details.value;
             _offsets = new Vector3[NbOctave];
             
             for (int i = 0; i < NbOctave; i++)
