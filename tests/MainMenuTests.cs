@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 1-13 of the main menu and its utilities, played through the host, and the rules they rest on.
+    // The main menu and its utilities, played through the host, and the rules they rest on.
     public class MainMenuTests
     {
         private readonly Play _p = new Play();
