@@ -83,37 +83,19 @@ namespace Photon.Realtime
         public new byte MaxPlayers
         {
             get => _maxPlayers;
-            set
-            {
-                if (value != _maxPlayers)
-                    Tell(new Hashtable { { (byte) 255, value } });
-                _maxPlayers = value;
-                Server.Changed(this);
-            }
+            set => Set(ref _maxPlayers, value, 255);
         }
 
         public bool IsOpen
         {
             get => _isOpen;
-            set
-            {
-                if (value != _isOpen)
-                    Tell(new Hashtable { { (byte) 253, value } });
-                _isOpen = value;
-                Server.Changed(this);
-            }
+            set => Set(ref _isOpen, value, 253);
         }
 
         public bool IsVisible
         {
             get => _isVisible;
-            set
-            {
-                if (value != _isVisible)
-                    Tell(new Hashtable { { (byte) 254, value } });
-                _isVisible = value;
-                Server.Changed(this);
-            }
+            set => Set(ref _isVisible, value, 254);
         }
 
         public void SetCustomProperties(Hashtable propertiesToSet)
@@ -124,8 +106,17 @@ namespace Photon.Realtime
             Tell(changed);
         }
 
-        // A change reaches every player's OnRoomPropertiesUpdate; the built-in properties go under their byte
-        // codes (GamePropertyKey: MaxPlayers 255, IsVisible 254, IsOpen 253), and only when they change, as in PUN.
+        // A built-in property goes under its byte code (GamePropertyKey: MaxPlayers 255, IsVisible 254, IsOpen 253)
+        // to OnRoomPropertiesUpdate only when it changes, as in PUN; the lobby hears of every set.
+        private void Set<T>(ref T field, T value, byte key)
+        {
+            if (!Equals(field, value))
+                Tell(new Hashtable { { key, value } });
+            field = value;
+            Server.Changed(this);
+        }
+
+        // A change reaches every player's OnRoomPropertiesUpdate.
         private void Tell(Hashtable changed)
         {
             foreach (var player in Players.Values)
